@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ResetPrefs : MonoBehaviour
+{
+    private void Awake() {
+        PlayerPrefs.DeleteAll();
+    }
+}
