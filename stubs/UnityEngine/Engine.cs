@@ -134,11 +134,11 @@ namespace UnityEngine
             }
         }
 
-        internal static IEnumerable<T> Active<T>() where T : Component
+        internal static IEnumerable<T> Active<T>(bool includeInactive = false) where T : Component
         {
             foreach (GameObject go in objects.ToArray())
             {
-                if (!go.destroyed && go.activeInHierarchy)
+                if (!go.destroyed && (includeInactive || go.activeInHierarchy))
                 {
                     foreach (Component component in go.components.ToArray())
                     {

@@ -221,6 +221,11 @@ namespace UnityEngine
             return (T)FindObjectOfType(typeof(T));
         }
 
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Component
+        {
+            return new List<T>(Engine.Active<T>(includeInactive)).ToArray();
+        }
+
         public static Object FindObjectOfType(Type type)
         {
             foreach (Component component in Engine.Active<Component>())
@@ -469,11 +474,6 @@ namespace UnityEngine
         {
             get { return enabledState; }
             set { enabledState = value; }
-        }
-
-        public bool isActiveAndEnabled
-        {
-            get { return enabledState && gameObject.activeInHierarchy; }
         }
     }
 
