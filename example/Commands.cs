@@ -154,7 +154,7 @@ public static class Commands
     {
         Transform t = target.transform;
         Console.WriteLine(target.name + ": active " + target.activeSelf + " (in hierarchy " + target.activeInHierarchy
-            + "), position " + t.position + ", rotation " + t.eulerAngles);
+            + "), position " + t.position + ", rotation " + t.eulerAngles + ", scale " + t.localScale);
 
         foreach (Component component in target.GetComponents<Component>())
         {

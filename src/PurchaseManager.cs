@@ -7,8 +7,8 @@ using MoreMountains.NiceVibrations;
 public class PurchaseManager : MonoBehaviour, IStoreListener
 {
 
-    private static IStoreController m_StoreController;
-    private static IExtensionProvider m_StoreExtensionProvider;
+    private IStoreController m_StoreController;
+    private IExtensionProvider m_StoreExtensionProvider;
 
     // Product ID list
     public static string coins10k = "difd_10k";
