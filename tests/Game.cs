@@ -35,6 +35,7 @@ public abstract class Game : IDisposable
         Engine.Step();
         Time.timeScale = 1;
         Application.platform = RuntimePlatform.LinuxPlayer;
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Advertisement.result = ShowResult.Finished;
         UnityPurchasing.testStorePays = false;
         Console.SetOut(output);

@@ -53,11 +53,6 @@ namespace UnityEngine
             return base.GetHashCode();
         }
 
-        public override string ToString()
-        {
-            return name + " (" + GetType().Name + ")";
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return Clone(original, null, false, Vector3.zero, Quaternion.identity);
@@ -342,19 +337,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type)
-        {
-            foreach (Component component in components)
-            {
-                if (type.IsInstanceOfType(component) && !component.destroyed)
-                {
-                    return component;
-                }
-            }
-
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             var found = new List<T>();
@@ -458,11 +440,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return gameObject.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return gameObject.GetComponent(type);
         }
     }
 

@@ -12,9 +12,7 @@ namespace UnityEngine
     public enum ForceMode
     {
         Force = 0,
-        Acceleration = 5,
-        Impulse = 1,
-        VelocityChange = 2
+        Acceleration = 5
     }
 
     public class Rigidbody : Component
@@ -26,7 +24,6 @@ namespace UnityEngine
         public Vector3 velocity;
 
         [NonSerialized] internal Vector3 acceleration;
-        [NonSerialized] internal Vector3 velocityChange;
         [NonSerialized] internal HashSet<Collider> contacts = new HashSet<Collider>();
         [NonSerialized] internal HashSet<Collider> inside = new HashSet<Collider>();
 
@@ -44,21 +41,7 @@ namespace UnityEngine
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
-            switch (mode)
-            {
-                case ForceMode.Force:
-                    acceleration += force / mass;
-                    break;
-                case ForceMode.Acceleration:
-                    acceleration += force;
-                    break;
-                case ForceMode.Impulse:
-                    velocityChange += force / mass;
-                    break;
-                case ForceMode.VelocityChange:
-                    velocityChange += force;
-                    break;
-            }
+            acceleration += mode == ForceMode.Acceleration ? force : force / mass;
         }
 
         public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -195,11 +178,6 @@ namespace UnityEngine
     {
         public Collider collider;
         public Vector3 impulse;
-
-        public GameObject gameObject
-        {
-            get { return collider.gameObject; }
-        }
     }
 
     public struct RaycastHit
@@ -261,13 +239,12 @@ namespace UnityEngine
                 }
 
                 body.acceleration = Vector3.zero;
-                body.velocityChange = Vector3.zero;
             }
         }
 
         private static void Move(Rigidbody body, List<BoxCollider> boxes, float deltaTime)
         {
-            Vector3 velocity = body.velocity + ((body.useGravity ? gravity : Vector3.zero) + body.acceleration) * deltaTime + body.velocityChange;
+            Vector3 velocity = body.velocity + ((body.useGravity ? gravity : Vector3.zero) + body.acceleration) * deltaTime;
             velocity *= Math.Max(0, 1 - body.drag * deltaTime);
             Vector3 position = body.position + velocity * deltaTime;
             var touching = new HashSet<Collider>();

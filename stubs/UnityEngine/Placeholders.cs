@@ -74,7 +74,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1;
-        public float pitch = 1;
         public bool loop;
 
         public bool isPlaying { get; private set; }

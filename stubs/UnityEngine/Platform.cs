@@ -13,17 +13,10 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; }
         public static float timeScale { get; set; } = 1;
-        public static float fixedDeltaTime { get; set; } = Engine.FrameTime;
-
-        public static float time
-        {
-            get { return (float)Engine.time; }
-        }
     }
 
     public enum KeyCode
     {
-        None = 0,
         A = 97,
         Z = 122
     }
