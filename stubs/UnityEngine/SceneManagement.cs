@@ -1,5 +1,6 @@
 // Stand-in for Unity's scene loading (UnityEngine.SceneManagement) over the build settings the host
-// registers with Engine.AddScene: a load asked for during a frame happens at its end; every object
+// registers with Engine.AddScene: a load happens at the end of the frame it is asked for in (asked
+// for between frames, at the end of the next one); every object
 // not kept by DontDestroyOnLoad is destroyed, the scene's build code runs, Awake runs for its
 // objects and activeSceneChanged is raised. Also UnityEngine.Events.UnityAction.
 using System.Collections.Generic;
