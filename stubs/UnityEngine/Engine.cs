@@ -134,13 +134,17 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// The components of that type on the scene's objects; callers take what they need before
+        /// any of them adds or removes a component.
+        /// </summary>
         internal static IEnumerable<T> Active<T>(bool includeInactive = false) where T : Component
         {
             foreach (GameObject go in objects.ToArray())
             {
                 if (!go.destroyed && (includeInactive || go.activeInHierarchy))
                 {
-                    foreach (Component component in go.components.ToArray())
+                    foreach (Component component in go.components)
                     {
                         if (component is T found && !component.destroyed)
                         {
