@@ -277,7 +277,7 @@ public class CustomizeSelector : MonoBehaviour {
     //Wheel cycling/////////////////////////////////////////////////////////////////////////////////////////////////
     public void CycleWheelLeft () {
         wheelIndex--;
-        if (wheelIndex < 0) {
+        if (wheelIndex < 0 || wheelIndex > currCustomize.wheelPrefabs.Length - 1) {
             wheelIndex = currCustomize.wheelPrefabs.Length - 1;
         }
         // Every anchor swaps to the same model so all wheels stay matched.
@@ -317,7 +317,7 @@ public class CustomizeSelector : MonoBehaviour {
     //Hood cycle/////////////////////////////////////////////////////////////////////////////////////////////////
     public void CycleHoodLeft () {
         hoodIndex--;
-        if (hoodIndex < 0) {
+        if (hoodIndex < 0 || hoodIndex > currCustomize.hoodPrefabs.Length - 1) {
             hoodIndex = currCustomize.hoodPrefabs.Length - 1;
         }
         Transform child = currCustomize.hoodVisual.GetChild (0);
@@ -356,7 +356,7 @@ public class CustomizeSelector : MonoBehaviour {
     //Spoiler cycling/////////////////////////////////////////////////////////////////////////////////////////////////
     public void CycleSpoilerLeft () {
         spoilerIndex--;
-        if (spoilerIndex < 0) {
+        if (spoilerIndex < 0 || spoilerIndex > currCustomize.spoilerPrefabs.Length - 1) {
             spoilerIndex = currCustomize.spoilerPrefabs.Length - 1;
         }
         Transform child = currCustomize.spoilerVisual.GetChild (0);

@@ -81,6 +81,27 @@ public class CustomizeTests : MenuGame
         Assert.Contains("Achievement ACHIEVEMENT_ALL_GARAGE_PURCHASES_ID: 100%", output.ToString());
     }
 
+    /// <summary>
+    /// The style browsed last on one car is past the end of a car with a single style of that
+    /// part; cycling left there starts from its last style.
+    /// </summary>
+    [Theory]
+    [InlineData("Wheel")]
+    [InlineData("Hood")]
+    [InlineData("Spoiler")]
+    public void CyclingLeftOnACarWithFewerStylesStartsFromItsLastStyle(string part)
+    {
+        Menu(0, 1);
+        Customize car = Car(1);
+        var styles = typeof(Customize).GetField(part.ToLower() + "Prefabs");
+        styles.SetValue(car, new[] { ((GameObject[])styles.GetValue(car))[0] });
+        Run(Customizing + "CustomizeSelector " + part + "Mode\nCustomizeSelector CycleLeft\nCustomizeSelector StopCustomize");
+        Run(Garage + "CarSelector CycleRight\nCarSelector Select\n" + Customizing + "CustomizeSelector " + part + "Mode\nCustomizeSelector CycleLeft");
+        Assert.DoesNotContain("ERROR", output.ToString());
+        Assert.Equal(part + "Style1(Clone)", Part(car, part));
+        Assert.False(Shown("CustomizeBuyButton"));
+    }
+
     private static string Part(Customize car, string part)
     {
         Transform anchor = part == "Wheel" ? car.wheelVisuals[3] : part == "Hood" ? car.hoodVisual : car.spoilerVisual;
