@@ -79,7 +79,7 @@ public static class EventScene
         eventManager.speedTarget1 = 40;
         eventManager.speedTarget2 = 30;
         eventManager.speedTarget3 = 24;
-        eventManager.styleTarget1 = 1;
+        eventManager.styleTarget1 = 12;
         eventManager.styleTarget2 = 8;
         eventManager.styleTarget3 = 4;
         eventManager.platinum = 11;

@@ -385,7 +385,7 @@ public class EventManager : MonoBehaviour
                 }
                 starCount += 2;
             }
-            else if (carController.initiations >= styleTarget1 && carController.initiations > 0 && driftPercentage >= 45)
+            else if (carController.initiations <= styleTarget1 && carController.initiations > 0 && driftPercentage >= 45)
             {
                 // 1 star
                 styleStars[0].color = Color.yellow;

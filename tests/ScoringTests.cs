@@ -57,6 +57,7 @@ public class ScoringTests : Game
     [InlineData(4.4f, 8.6f, 30, 16.4f, 8, "1121", "SILVER", 500)]
     [InlineData(3, 12, 40, 18.1f, 9, "1111", "BRONZE", 250)]
     [InlineData(3, 13, 41, 20, 9, "1001", "BRONZE", 250)]
+    [InlineData(3, 12, 40, 18.1f, 13, "1110", "BRONZE", 250)]
     [InlineData(2.4f, 12.6f, 40.4f, 30, 0, "0010", "INCOMPLETE", 0)]
     [InlineData(7, 4, 24, 10.7f, 4, "0000", "INCOMPLETE", 0)]
     public void StarsPerCategoryAtTheTargetsGiveTheMedalAndItsCoins(float angle, float line, float time, float drift, int initiations, string stars, string medal, int coins)
