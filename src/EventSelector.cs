@@ -327,10 +327,13 @@ public class EventSelector : MonoBehaviour
 
         if (PlayerPrefs.HasKey(objects[index].name))
         {
-            // Tutorial entries return before the lock checks, so the lock panel and begin button
-            // keep whatever state the previous entry left.
+            // Tutorial entries are never locked and return before the lock checks.
             if (objects[index].name.Contains("Tutorial"))
             {
+                lockPanel.SetActive(false);
+                beginImage.enabled = true;
+                beginText.enabled = true;
+                beginButton.SetActive(true);
                 return;
             }
 
@@ -543,6 +546,13 @@ public class EventSelector : MonoBehaviour
 
             //Index is previous event
             index = prevEvent;
+
+            // The previous event was begun, so it is open; clear the lock that the last entry shown
+            // left.
+            lockPanel.SetActive(false);
+            beginImage.enabled = true;
+            beginText.enabled = true;
+            beginButton.SetActive(true);
         }
         else
         {
@@ -551,8 +561,8 @@ public class EventSelector : MonoBehaviour
         }
 
 
-        // Lock state is not evaluated here, so the panel keeps its scene default for the first
-        // entry shown.
+        // Lock state is not evaluated here: without a previous event the entry shown is the last
+        // one cycled to, and the panel keeps the state that cycle gave it.
         if (PlayerPrefs.HasKey(objects[index].name))
         {
             if (objects[index].name.Contains("Tutorial"))

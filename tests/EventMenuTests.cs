@@ -44,6 +44,27 @@ public class EventMenuTests : MenuGame
     }
 
     /// <summary>
+    /// A locked entry viewed before leaving the events leaves no lock on the previous event nor on
+    /// the tutorial shown next.
+    /// </summary>
+    [Fact]
+    public void PreviousEventAndTutorialShowBeginAfterALockedEntryWasViewed()
+    {
+        PlayerPrefs.SetInt("prevEvent", 1);
+        Menu();
+        Run(Events + "\nEventSelector CycleLeft\nEventSelector CycleLeft");
+        Assert.True(Shown("LockPanel"));
+        Run("EventSelector Hide\nMenuManager MainMenu\nwait 0.5\n" + Events);
+        Assert.True(Shown("TheOval_Event_1"));
+        Assert.False(Shown("LockPanel"));
+        Assert.True(Shown("BeginButton"));
+        Run("EventSelector CycleLeft");
+        Assert.True(Shown("Tutorial"));
+        Assert.False(Shown("LockPanel"));
+        Assert.True(Shown("BeginButton"));
+    }
+
+    /// <summary>
     /// Every event has a medal or "incomplete" once the menu started, and each of EnableCycle,
     /// CycleRight and CycleLeft shows its label.
     /// </summary>
