@@ -101,7 +101,7 @@ public class TutorialManager : MonoBehaviour
 
         //Rotate wheels - match target towards updated wheel position
         //Reverse the curent rotation of controlWheels, set Euler to rotate around y axis (make sure to account for local rotation with forward)
-        Quaternion eulerAngle = Quaternion.Euler(0, -wheelRT.rotation.z + 90, 0);
+        Quaternion eulerAngle = Quaternion.Euler(0, -wheelRT.eulerAngles.z + 90, 0);
 
         //Cache angle measurement
         float angle = GetSignedAngle(vehicleTR.rotation, eulerAngle, Vector3.up);

@@ -76,6 +76,18 @@ public class TutorialTests : Game
     }
 
     [Fact]
+    public void FrontWheelsTurnAsFarWhateverTheDemoCarsHeading()
+    {
+        Run("wait 1");
+        Assert.Equal(70, tutorial.wheelContainers[0].localEulerAngles.y, 1);
+        tutorial.vehicleTR.rotation = Quaternion.Euler(0, 90, 0);
+        Run("wait 1");
+        Assert.Equal(270, tutorial.wheelRT.eulerAngles.z, 1);
+        Assert.Equal(70, tutorial.wheelContainers[0].localEulerAngles.y, 1);
+        Assert.Equal(70, tutorial.wheelContainers[1].localEulerAngles.y, 1);
+    }
+
+    [Fact]
     public void MainMenuButtonGoesBackWithTimeAndVolumeRestored()
     {
         tutorial.masterMixer.SetFloat("MasterVol", -80);
