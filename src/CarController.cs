@@ -355,7 +355,7 @@ public class CarController : MonoBehaviour
             {
                 rb.AddRelativeForce(Vector3.right * driftAssist);
 
-                Quaternion targetRotation = Quaternion.Euler(bodyAnchor.rotation.x, bodyAnchor.rotation.y, -bodyRoll);
+                Quaternion targetRotation = Quaternion.Euler(bodyAnchor.localEulerAngles.x, bodyAnchor.localEulerAngles.y, -bodyRoll);
                 bodyAnchor.localRotation = Quaternion.Slerp(bodyAnchor.localRotation, targetRotation, Time.deltaTime * 5);
             }
 
@@ -363,7 +363,7 @@ public class CarController : MonoBehaviour
             {
                 rb.AddRelativeForce(Vector3.right * -driftAssist);
 
-                Quaternion targetRotation = Quaternion.Euler(bodyAnchor.rotation.x, bodyAnchor.rotation.y, bodyRoll);
+                Quaternion targetRotation = Quaternion.Euler(bodyAnchor.localEulerAngles.x, bodyAnchor.localEulerAngles.y, bodyRoll);
                 bodyAnchor.localRotation = Quaternion.Slerp(bodyAnchor.localRotation, targetRotation, Time.deltaTime * 5);
             }
 
@@ -414,7 +414,7 @@ public class CarController : MonoBehaviour
                 smokeParticles[1].Stop();
             }
             
-            Quaternion targetRotation = Quaternion.Euler(bodyAnchor.rotation.x, bodyAnchor.rotation.y, 0);
+            Quaternion targetRotation = Quaternion.Euler(bodyAnchor.localEulerAngles.x, bodyAnchor.localEulerAngles.y, 0);
             bodyAnchor.localRotation = Quaternion.Slerp(bodyAnchor.localRotation, targetRotation, Time.deltaTime * 5);
 
             if(!onTrack)
