@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Job 11, driving an event, and the rules it rests on: drift states, handbrake and foot brake,
+/// Driving an event, and the rules it rests on: drift states, handbrake and foot brake,
 /// gear bands.
 /// </summary>
 public class DrivingTests : Game

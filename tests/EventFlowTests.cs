@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// Job 13: pause and resume (time and mixer), restart, main menu and next event.
+/// Pause and resume (time and mixer), restart, main menu and next event.
 /// </summary>
 public class EventFlowTests : Game
 {

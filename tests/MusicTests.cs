@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 17, music: one random loop started by the main menu, faded in, faded off at Begin, on
+/// Music: one random loop started by the main menu, faded in, faded off at Begin, on
 /// again at the finish, kept across scenes, restarted on a scene change if stopped; quitting
 /// resets the session counters.
 /// </summary>

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Job 12, scoring a finished event: the run's averages are set on the scripts that gather them,
+/// Scoring a finished event: the run's averages are set on the scripts that gather them,
 /// then the finish is called and the scoreboard shown.
 /// </summary>
 public class ScoringTests : Game

@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// Job 15, the Tutorial scene: demo texts, tutorial pages, the driving and scoring views, the
+/// The Tutorial scene: demo texts, tutorial pages, the driving and scoring views, the
 /// handbrake pop, the blinking label, the drift toggle and the way back to the main menu.
 /// </summary>
 public class TutorialTests : Game
