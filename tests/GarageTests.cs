@@ -50,7 +50,7 @@ public class GarageTests : MenuGame
         Menu(0, 2, 17);
         Run(Garage);
 
-        for (int i = selected; i != car; i = (i + 1) % 19)
+        for (int i = selected; i != car; i = (i + 1) % Cars.Count)
         {
             Run("CarSelector CycleRight");
         }
@@ -76,7 +76,7 @@ public class GarageTests : MenuGame
     [Fact]
     public void BuyingTheLastCarCostsTenThousandAndReportsAllCarsAtTheNextLoad()
     {
-        for (int i = 2; i < 19; i++)
+        for (int i = 2; i < Cars.Count; i++)
         {
             PlayerPrefs.SetInt("car_" + i + "_purchased", 1);
         }
@@ -142,7 +142,7 @@ public class GarageTests : MenuGame
         UnityPurchasing.testStorePays = true;
         Run("PurchaseManager BuyCarPack\nwait 0.5");
 
-        for (int i = 16; i < 19; i++)
+        for (int i = 16; i < Cars.Count; i++)
         {
             Assert.Equal(1, PlayerPrefs.GetInt("car_" + i + "_purchased"));
         }
