@@ -201,7 +201,7 @@ public class CarController : MonoBehaviour
                 {
                     // While drifting the target RPM is picked again each frame, which makes the
                     // revs fluctuate.
-                    rpm = Mathf.MoveTowards(rpm, (float)Random.Range(4500, 7500), rpmRate);
+                    rpm = Mathf.MoveTowards(rpm, Random.Range(4500, 7500), rpmRate);
                 }
                 else
                 {

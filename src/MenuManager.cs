@@ -240,23 +240,23 @@ public class MenuManager : MonoBehaviour
                     child.localRotation = Quaternion.Euler(0f, 50f, 0f);
                     GameObject gameWheel1 = child.GetChild(0).gameObject;
                     // A new RotateWheel is added every time this method runs on the same instance.
-                    RotateWheel toBeSpun = gameWheel1.AddComponent<RotateWheel>() as RotateWheel;
+                    RotateWheel toBeSpun = gameWheel1.AddComponent<RotateWheel>();
                     toBeSpun.speed = 30f;
                     break;
                 case ("WheelBase_FR"):
                     child.localRotation = Quaternion.Euler(0f, 50f, 0f);
                     GameObject gameWheel2 = child.GetChild(0).gameObject;
-                    RotateWheel toBeSpun2 = gameWheel2.AddComponent<RotateWheel>() as RotateWheel;
+                    RotateWheel toBeSpun2 = gameWheel2.AddComponent<RotateWheel>();
                     toBeSpun2.speed = 30f;
                     break;
                 case ("WheelBase_RL"):
                     GameObject gameWheel3 = child.GetChild(0).gameObject;
-                    RotateWheel toBeSpun3 = gameWheel3.AddComponent<RotateWheel>() as RotateWheel;
+                    RotateWheel toBeSpun3 = gameWheel3.AddComponent<RotateWheel>();
                     toBeSpun3.speed = 300f;
                     break;
                 case ("WheelBase_RR"):
                     GameObject gameWheel4 = child.GetChild(0).gameObject;
-                    RotateWheel toBeSpun4 = gameWheel4.AddComponent<RotateWheel>() as RotateWheel;
+                    RotateWheel toBeSpun4 = gameWheel4.AddComponent<RotateWheel>();
                     toBeSpun4.speed = 300f;
                     break;
                 default:
